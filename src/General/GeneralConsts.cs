@@ -1,0 +1,24 @@
+using System.Runtime.InteropServices;
+
+using SELBERO.DTM;
+using SELBERO.DTM.General;
+using SELBERO.DTM.BusinessObject;
+using SELBERO.DTM.CustomUI;
+using SELBERO.DTM.DataInterface;
+using SELBERO.DTM.Communication;
+
+using CWGenericBase;
+
+namespace SELBERO.PROTOCOL.IOLINK.General
+{
+    /// <summary>
+    /// Message keys shared by this namespace. Changing a value breaks the lookup of the matching
+    /// text.
+    /// </summary>
+    [ComVisible(false)]
+    class GeneralConsts
+    {
+        public const string CMSG_UPLOADERROR = "MsgUploadError";
+        public const string CMSG_DOWNLOADERROR = "MsgDownloadError";
+    }
+}
