@@ -156,7 +156,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         {
             CWGenericBase.BaseTransactionInfo transaction = null;
 
-            if (m_CmdType == enumIOLinkCmdType.IOLinkData)
+            if (m_CmdType == enumIOLinkCmdType.ReadWrite)
             {
                 transaction = CWIoLinkCommunication.IOLinkReadTransactionInfo.MakeReadTransaction(commref,
                                                                                                  m_IoLinkIndex,
@@ -182,7 +182,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         {
             CWGenericBase.BaseTransactionInfo transaction = null;
 
-            if (m_CmdType == enumIOLinkCmdType.IOLinkData)
+            if (m_CmdType == enumIOLinkCmdType.ReadWrite)
             {
                 transaction = CWIoLinkCommunication.IOLinkReadTransactionInfo.MakeReadTransaction(commref,
                                                                                                  m_IoLinkIndex,
@@ -226,7 +226,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         {
             CWGenericBase.BaseTransactionInfo transaction = null;
 
-            if (m_CmdType == enumIOLinkCmdType.IOLinkData)
+            if (m_CmdType == enumIOLinkCmdType.ReadWrite)
             {
                 byte subindex =  m_IoLinkSubIndex;
                 byte? requestsubindex = null;

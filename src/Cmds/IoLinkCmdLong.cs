@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 using SELBERO.DTM.BusinessObject;
 using SELBERO.DTM.General;
 
-using CWGenericBase;
-using CWIoLinkCommunication;
+using FDTGenericBaseCs.CW;
+using CW.Communication.Lib.Iolink;
 
 namespace SELBERO.PROTOCOL.IOLINK.Cmds
 {

@@ -7,8 +7,8 @@ using System.Runtime.InteropServices;
 using SELBERO.DTM.Communication;
 using SELBERO.PROTOCOL.IOLINK.Events;
 
-using CWGenericBase;
-using CWIoLinkCommunication;
+using FDTGenericBaseCs.CW;
+using CW.Communication.Lib.Iolink;
 
 namespace SELBERO.PROTOCOL.IOLINK.Communication
 {
@@ -187,7 +187,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Communication
             if (TInfo is IOLinkSubscribeRequestInfo)
             {
                 // Without a successful subscription no events are read, so the list stays empty.
-                if (TInfo.CommError == CWGenericBase.BaseTransactionInfo.ResponseCode.Ok)
+                if (TInfo.CommError == enumCommError.CommErrorIsOk)
                 {
                     TransactionRequest(IOLinkAppearedEventsRequestInfo.MakeTransaction(CommunicationReference), this);
                 }

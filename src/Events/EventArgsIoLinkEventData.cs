@@ -1,6 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
-using CWIoLinkCommunication;
+using CW.Communication.Lib.Iolink;
 
 namespace SELBERO.PROTOCOL.IOLINK.Events
 {

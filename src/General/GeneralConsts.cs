@@ -3,11 +3,9 @@ using System.Runtime.InteropServices;
 using SELBERO.DTM;
 using SELBERO.DTM.General;
 using SELBERO.DTM.BusinessObject;
-using SELBERO.DTM.CustomUI;
-using SELBERO.DTM.DataInterface;
 using SELBERO.DTM.Communication;
 
-using CWGenericBase;
+using FDTGenericBaseCs.CW;
 
 namespace SELBERO.PROTOCOL.IOLINK.General
 {
