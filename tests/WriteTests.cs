@@ -121,6 +121,9 @@ namespace Tests
             Assert.Equal(0, dtm.Value(TestDtm.CID_INT));
             Assert.Equal((byte)0x2A, dtm.Value(TestDtm.CID_BYTE, DATASET.DS_ONLINE));
             Assert.Equal((byte)0x2A, dtm.Value(TestDtm.CID_BYTE));
+            // An upload reads into the parameter dataset.
+            dtm.Bo.Upload();
+            Assert.Equal(0x1234, dtm.Value(TestDtm.CID_INT));
         }
     }
 }
