@@ -34,6 +34,10 @@ namespace Tests
             Assert.Equal("", dtm.Value(TestDtm.CID_STRING));
             dtm.Comm.ClearEventList();
             Assert.Equal("", dtm.Value(TestDtm.CID_EVENTS));
+            // A listener that clears the list is not undone by the text of the events it was told of.
+            dtm.Comm.IoLinkEventListChanged += (sender, e) => dtm.Comm.ClearEventList();
+            dtm.Master.RaiseEvent(new IoLinkEventData(0xF4, 0x1800));
+            Assert.Equal("", dtm.Value(TestDtm.CID_EVENTS));
         }
 
         [Fact]

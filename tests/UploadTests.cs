@@ -40,6 +40,11 @@ namespace Tests
             Assert.Equal(new object[] { "300", "0x012C", "1193046", "0x123456", "1.1", "3.6", "1.0", "32", "2", (byte)1 },
                          new object[] { dtm.Value(1), dtm.Value(2), dtm.Value(3), dtm.Value(4), dtm.Value(5),
                                         dtm.Value(6), dtm.Value(7), dtm.Value(8), dtm.Value(9), dtm.Value(10) });
+            // An output width in bytes (bit 7 set): 0x81 gives 16 bits, and the decode reports success.
+            IOLinkReadTransactionInfo read = IOLinkReadTransactionInfo.MakeReadTransaction(dtm.Comm.CommunicationReference, 0, 0);
+            read.DataResponse = new byte[] { 0, 0x0A, 0x64, 0, 0x11, 0xC3, 0x81, 0x01, 0x2C, 0x12, 0x34, 0x56, 0, 0, 0, 0 };
+            Assert.True(dtm.Bo.GetCmd(1).OnReadTransactionResponse(read));
+            Assert.Equal("16", dtm.Value(9));
         }
 
         [Fact]
@@ -61,6 +66,10 @@ namespace Tests
             {
                 Assert.Equal((byte)(bit == 1 || bit == 8 || bit == 15 ? 1 : 0), dtm.Value(TestDtm.CID_BITS16 + bit));
             }
+            IOLinkReadTransactionInfo read = IOLinkReadTransactionInfo.MakeReadTransaction(dtm.Comm.CommunicationReference, 0x46, 0);
+            read.DataResponse = new byte[] { 0xA5, 0x81 };
+            Assert.True(dtm.Bo.GetCmd(TestDtm.CID_BITS).OnReadTransactionResponse(read));
+            Assert.True(dtm.Bo.GetCmd(TestDtm.CID_BITS16).OnReadTransactionResponse(read));
         }
 
         [Fact]

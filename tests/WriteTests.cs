@@ -47,6 +47,7 @@ namespace Tests
         {
             TestDtm offline = new TestDtm(onlinedirectwrite: true);
             TestDtm dtm = new TestDtm(onlinedirectwrite: true);
+            dtm.Bo.WriteGUIValue(DATASET.DS_PARAMETER, TestDtm.CID_BITS + 5, 1);
             dtm.Connect();
             dtm.Bo.ParameterList.Remove("Param" + TestDtm.CID_INT);
 
@@ -57,6 +58,9 @@ namespace Tests
             // With subindex access only the bit goes out, at its subindex.
             Assert.Equal(new byte[] { 1 }, dtm.Master[0x46, 3]);
             Assert.Equal(new byte[] { 0xA5 }, dtm.Master[0x46, 0]);
+            // Only the written bit is copied into the application dataset.
+            Assert.Equal(1, dtm.Value(TestDtm.CID_BITS + 2, DATASET.DS_APPLICATION));
+            Assert.Equal(0, dtm.Value(TestDtm.CID_BITS + 5, DATASET.DS_APPLICATION));
             Assert.Equal(new byte[] { 0x12, 0x34 }, dtm.Master[0x42, 0]);
             Assert.Equal(5, dtm.Value(TestDtm.CID_INT));
             Assert.Equal(new byte[] { 0x2A }, offline.Master[0x40, 0]);
@@ -92,6 +96,9 @@ namespace Tests
             Assert.Equal(new byte[] { 1, 2 }, dtm.Master[0x42, 0]);
             Assert.True(dtm.Bo.DownloadValue(TestDtm.CID_LONG, DATASET.DS_APPLICATION));
             Assert.Equal(new byte[] { 0, 0, 0, 4 }, dtm.Master[0x43, 0]);
+            // A command built with its own subindex writes there.
+            Assert.True(dtm.Bo.DownloadValue(TestDtm.CID_BYTESUB));
+            Assert.Equal(new byte[] { 0 }, dtm.Master[0x41, 2]);
         }
 
         [Fact]

@@ -232,10 +232,11 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 byte? requestsubindex = null;
                 byte[] cmddata = null;
 
-                if (varid != null)
+                if (varid != null && m_IoLinkSubIndex == 0)
                 {
                     // A variable id selects its subindex. Ids not in VarList, or single-variable
-                    // commands, give 0, which means the whole value.
+                    // commands, give 0, which means the whole value. A command built with its own
+                    // subindex keeps that subindex.
                     subindex = GetIoLinkSubIndex((int)varid);
                 }
 
@@ -350,7 +351,9 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
             {
                 CWIoLinkCommunication.IOLinkWriteTransactionInfo iotrans = (CWIoLinkCommunication.IOLinkWriteTransactionInfo)info;
                 // RequestSubIndex 0 means the whole value was written, so all variables are
-                // copied. Otherwise only the variable at that subindex is copied.
+                // copied. Otherwise only the variable at that subindex is copied; without a
+                // request subindex, a write to another subindex than the command's own wrote
+                // only the variable at the write subindex.
                 if (iotrans.RequestSubIndex == 0)
                 {
                     foreach (int varid in VarList)
@@ -367,7 +370,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 else
                 {
                     
-                    List<int> varlist = GetIoLinkSubIndexVarList(iotrans.RequestSubIndex);
+                    List<int> varlist = GetIoLinkSubIndexVarList(iotrans.RequestSubIndex ?? (iotrans.WriteSubIndex != m_IoLinkSubIndex ? (byte?)iotrans.WriteSubIndex : null));
                     if (varlist != null)
                     {
                         foreach (int varid in varlist)

@@ -114,8 +114,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         }
 
         /// <summary>
-        /// Always returns false even when variables were updated. The subindex is ignored and all
-        /// eight bits are taken from the first byte.
+        /// Returns true once the bits are taken. The subindex is ignored and all eight bits are
+        /// taken from the first byte.
         /// </summary>
         protected override bool SetCmdData(byte iolinksubindex, byte[] response)
         {
@@ -133,6 +133,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                         vardata.Value = ToolFunctions.GetBit(response[0], i);
                     }
                 }
+                cmdset = true;
             }
 
             return cmdset;

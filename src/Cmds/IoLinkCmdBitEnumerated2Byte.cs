@@ -171,8 +171,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         }
 
         /// <summary>
-        /// Needs at least two bytes; shorter responses change nothing. Always returns false, and
-        /// the subindex is ignored.
+        /// Needs at least two bytes; shorter responses change nothing and give false. The
+        /// subindex is ignored.
         /// </summary>
         protected override bool SetCmdData(byte iolinksubindex, byte[] response)
         {
@@ -198,6 +198,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                         vardata.Value = ToolFunctions.GetBit(response[0], i);
                     }
                 }
+                cmdset = true;
             }
 
             return cmdset;

@@ -81,8 +81,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
 
         #region Protected Aspects
         /// <summary>
-        /// Requires at least 16 bytes; a shorter or null response changes nothing. The result stays
-        /// false even after decoding.
+        /// Requires at least 16 bytes; a shorter or null response changes nothing and gives false.
         /// </summary>
         protected override bool SetCmdData(byte iolinksubindex, byte[] response)
         {
@@ -184,8 +183,10 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                             cObject = GetObject(CVARIOLINKDATAOUTPUT);
                             if (cObject != null)
                             {
-                                bValue = (byte)(response[CSUBINDEX_IOLINKDATAOUTPUT] & 0x1F);
-                                cObject.Value = bValue.ToString();
+                                // Decoded like the input data width, e.g. 0x81 gives 16.
+                                bValue = response[CSUBINDEX_IOLINKDATAOUTPUT];
+                                nValue = ToolFunctions.GetBit(bValue, 7) == 0 ? (bValue & 0x1F) : ((bValue & 0x1F) + 1) * 8;
+                                cObject.Value = nValue.ToString();
                             }
 
                             // IOLINKSIOSUPPORT
@@ -199,6 +200,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                             }
                         }
                 }
+                bOk = true;
             }
 
             return bOk;

@@ -67,16 +67,18 @@ namespace SELBERO.PROTOCOL.IOLINK.Communication
                     sb_event.Append(cItem.Serialize());
                     sb_event.Append("\n");
                 }
+
+                // Written under the lock, so a clear or a later list cannot be overwritten by
+                // this older text.
+                if (m_EventVariable != null)
+                {
+                    m_EventVariable.Value = sb_event.ToString();
+                }
             }
 
             // Raised outside the lock so handlers that call back into this object, such as
             // ClearEventList, cannot deadlock.
             OnIoLinkEventListChanged(new EventArgsIoLinkEventData(new_eventlist.AsReadOnly()));
-
-            if (m_EventVariable != null)
-            {
-                m_EventVariable.Value = sb_event.ToString();
-            }
         }
 
         /// <summary>
@@ -155,11 +157,11 @@ namespace SELBERO.PROTOCOL.IOLINK.Communication
             lock (m_LockObject)
             {
                 m_EventList = new List<IoLinkEventData>();
-            }
 
-            if (m_EventVariable != null)
-            {
-                m_EventVariable.Value = "";
+                if (m_EventVariable != null)
+                {
+                    m_EventVariable.Value = "";
+                }
             }
         }
         #endregion
