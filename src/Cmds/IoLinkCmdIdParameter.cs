@@ -24,8 +24,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         private const int CVARDEVICEID = 2;
         private const int CVARDEVICEIDHEX = 3;
         private const int CVARIOLINKPROTOCOLVERSION = 4;
-        private const int CVARIOLINKMINCYLCETIME = 5;
-        private const int CVARIOLINKMASTERCYLCETIME = 6;
+        private const int CVARIOLINKMINCYCLETIME = 5;
+        private const int CVARIOLINKMASTERCYCLETIME = 6;
         private const int CVARIOLINKDATAINPUT = 7;
         private const int CVARIOLINKDATAOUTPUT = 8;
         private const int CVARIOLINKSIOSUPPORT = 9;
@@ -34,8 +34,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
         /// Byte offsets inside the response. The identification bytes are big-endian across offsets
         /// 7..11.
         /// </summary>
-        private const byte CSUBINDEX_IOLINKMASTERCYLCETIME = 1;
-        private const byte CSUBINDEX_IOLINKMINCYLCETIME = 2;
+        private const byte CSUBINDEX_IOLINKMASTERCYCLETIME = 1;
+        private const byte CSUBINDEX_IOLINKMINCYCLETIME = 2;
         private const byte CSUBINDEX_IOLINKPROTOCOLVERSION = 4;
         private const byte CSUBINDEX_IOLINKDATAINPUT = 5;
         private const byte CSUBINDEX_IOLINKDATAOUTPUT = 6;
@@ -57,8 +57,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
             int vardeviceid,
             int vardeviceidhex,
             int variolinkprotocolversion,
-            int variolinkmincylcetime,
-            int variolinkmastercylcetime,
+            int variolinkmincycletime,
+            int variolinkmastercycletime,
             int variolinkdatainput,
             int variolinkdataoutput,
             int variolinksiosupport)
@@ -67,8 +67,8 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 vardeviceid,
                 vardeviceidhex,
                 variolinkprotocolversion,
-                variolinkmincylcetime,
-                variolinkmastercylcetime,
+                variolinkmincycletime,
+                variolinkmastercycletime,
                 variolinkdatainput,
                 variolinkdataoutput,
                 variolinksiosupport)
@@ -142,22 +142,22 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                                 cObject.Value = sValue;
                             }
 
-                            // IOLINKMINCYLCETIME
-                            cObject = GetObject(CVARIOLINKMINCYLCETIME);
+                            // IOLINKMINCYCLETIME
+                            cObject = GetObject(CVARIOLINKMINCYCLETIME);
                             if (cObject != null)
                             {
-                                bValue = response[CSUBINDEX_IOLINKMINCYLCETIME];
+                                bValue = response[CSUBINDEX_IOLINKMINCYCLETIME];
                                 // Only the low 6 bits are used, counted in tenths, e.g. 0x64 &
                                 // 0x3F = 36 gives "3.6".
                                 fValue = (bValue & 0x3F) / (10f);
                                 cObject.Value = fValue.ToString("0.0");
                             }
 
-                            // IOLINKMASTERCYLCETIME
-                            cObject = GetObject(CVARIOLINKMASTERCYLCETIME);
+                            // IOLINKMASTERCYCLETIME
+                            cObject = GetObject(CVARIOLINKMASTERCYCLETIME);
                             if (cObject != null)
                             {
-                                bValue = response[CSUBINDEX_IOLINKMASTERCYLCETIME];
+                                bValue = response[CSUBINDEX_IOLINKMASTERCYCLETIME];
                                 fValue = (bValue & 0x3F) / (10f);
                                 cObject.Value = fValue.ToString("0.0");
                             }
