@@ -65,7 +65,7 @@ namespace SELBERO.PROTOCOL.IOLINK.BusinessObject
                         // command packs its request data from the current object values.
                         datatype.Value = Value;
                         ((IoLinkDeviceComm)CommModule).TransactionRequest(iolinkcmd.GetWriteTransaction(CommModule.CommunicationReference, ObjectId),
-                                                       this as CWGenericBase.ITransactionCallback);
+                                                       this);
 
                     }
                 }
@@ -328,7 +328,7 @@ namespace SELBERO.PROTOCOL.IOLINK.BusinessObject
                     if (iolinkcmd != null)
                     {
                         ok = ((IoLinkDeviceComm)CommModule).TransactionRequest(iolinkcmd.GetWriteTransaction(CommModule.CommunicationReference, dataset, objectid),
-                                                       this as CWGenericBase.ITransactionCallback);
+                                                       this);
                     }
                 }
             }

@@ -429,7 +429,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
             else if (subindex > 0 && subindex <= VarList.Count)
             {
                 list = new List<int>();
-                list.Add(VarList[(int)(subindex.Value - 1)]);
+                list.Add(VarList[subindex.Value - 1]);
             }
 
             return list;

@@ -77,7 +77,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 // With subindex access, the single byte carries only that bit's value as 0 or 1.
                 if (SupportsSubIndex)
                 {
-                    vardata = GetObject((byte)(iolinksubindex - 1));
+                    vardata = GetObject(iolinksubindex - 1);
                     if (vardata != null)
                     {
                         cmddata[0] = (byte)(vardata.Int == 0 ? 0 : 1);

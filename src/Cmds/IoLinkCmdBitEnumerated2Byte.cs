@@ -192,7 +192,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 }
                 for (byte i = 0; i < 8; i++)
                 {
-                    vardata = GetObject((byte)(i+8));
+                    vardata = GetObject(i+8);
                     if (vardata != null)
                     {
                         vardata.Value = ToolFunctions.GetBit(response[0], i);

@@ -61,7 +61,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                 vardata = GetObject(0);
                 if (vardata != null)
                 {
-                    vardata.Value = (byte)response[0];
+                    vardata.Value = response[0];
                     cmdset = true;
                 }
             }

@@ -170,7 +170,7 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                                 // set the width is (n+1)*8, e.g. 0x83 gives 32.
                                 if (ToolFunctions.GetBit(response[CSUBINDEX_IOLINKDATAINPUT], 7) == 0)
                                 {
-                                    nValue = (byte)(response[CSUBINDEX_IOLINKDATAINPUT] & 0x1F);
+                                    nValue = response[CSUBINDEX_IOLINKDATAINPUT] & 0x1F;
                                 }
                                 else
                                 {
