@@ -8,6 +8,7 @@ using SELBERO.DTM.DeviceDescription;
 using SELBERO.PROTOCOL.IOLINK.Cmds;
 using SELBERO.PROTOCOL.IOLINK.DeviceDescription;
 using SELBERO.PROTOCOL.IOLINK.Communication;
+using SELBERO.PROTOCOL.IOLINK.General;
 
 using CWBaseDefinitions = CW.Communication.Lib.Base.BaseDefinitions;
 using CWGenericBase = FDTGenericBaseCs.CW;
@@ -101,7 +102,7 @@ namespace SELBERO.PROTOCOL.IOLINK.BusinessObject
                             // raised.
                             if (m_UpDownloadErrorList.Length > 0)
                             {
-                                msg = GetLangStringMsg(TBlock.Type == CW.Communication.Lib.Base.BaseDefinitions.TRANSACTION_TYPE.DOWNLOAD ? "MsgDownloadError" : "MsgUploadError",
+                                msg = GetLangStringMsg(TBlock.Type == CW.Communication.Lib.Base.BaseDefinitions.TRANSACTION_TYPE.DOWNLOAD ? GeneralConsts.CMSG_DOWNLOADERROR : GeneralConsts.CMSG_UPLOADERROR,
                                                         m_UpDownloadErrorList.ToString());
 
                                 DTMModule.Events.OnErrorMessage(msg);
