@@ -258,10 +258,6 @@ namespace SELBERO.PROTOCOL.IOLINK.Cmds
                                 cmddata = GetCmdData();
                             }
                         }
-                        catch (Exception ex)
-                        {
-                            throw ex;
-                        }
                         finally
                         {
                             // Always restored, even if packing throws.
